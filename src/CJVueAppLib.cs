@@ -178,9 +178,9 @@ class CJVueAppLib
 			updateNotifications("Starting Autovue process");
 
 			ProcessStartInfo newInfo = new ProcessStartInfo();
-			newInfo.FileName = COMMAND;
+			newInfo.FileName = COMMAND.Replace('\\', Path.DirectorySeparatorChar);
 			newInfo.Arguments = ARGUMENTS;
-			newInfo.WorkingDirectory = installDir;
+			newInfo.WorkingDirectory = installDir.Replace('\\', Path.DirectorySeparatorChar);
 
 			updateNotifications(COMMAND + " " + ARGUMENTS);
 			try 
@@ -254,8 +254,8 @@ class CJVueAppLib
 			int maxConnectionTime = 10;
 			bool connected = false;
 
-			// Up to 10 attempts with no delay between them; a WebException means the port is not
-			// listening yet and is retried, any other error stops at once.
+			// Up to 10 attempts a second apart; a WebException means the port is not listening yet
+			// and is retried, any other error stops at once.
 			for (int connectAttempt = 0; connectAttempt < maxConnectionTime; connectAttempt++ ) { 
                 string szRequest = "{\"jsonrpc\":\"2.0\", \"id\":0, \"method\":\"init\", \"params\": [null]}";
 				try {
@@ -271,14 +271,15 @@ class CJVueAppLib
 					wrStream.Write(requestBuffer,0,requestBuffer.Length);
 					wrStream.Close();
 
-					HttpWebResponse resp = (HttpWebResponse) request.GetResponse();
-					if (resp.StatusCode == HttpStatusCode.OK) {
-						updateNotifications("http://localhost:"+JSONRPCPort+": Connected");
-						connected = true;
-						break;
+					using (HttpWebResponse resp = (HttpWebResponse) request.GetResponse()) {
+						if (resp.StatusCode == HttpStatusCode.OK) {
+							updateNotifications("http://localhost:"+JSONRPCPort+": Connected");
+							connected = true;
+							break;
+						}
 					}
 				}
-				catch (WebException) { }
+				catch (WebException) { Thread.Sleep(1000); }
 				catch (Exception ex) {
 					MessageBox.Show("ProcessHTTPRequest Exception: "+ex.Message.ToString()+"\n"+szRequest);
 					break;
@@ -325,6 +326,7 @@ class CJVueAppLib
 					Stream respStream = resp.GetResponseStream();
 					szResponse = new StreamReader(respStream).ReadToEnd();
 				}
+				resp.Close();
 			}
 			catch (Exception ex) {
 				updateNotifications("ProcessHTTPRequest Exception:" + ex.ToString()+": "+szRequest);
