@@ -36,7 +36,7 @@ namespace DotNetDemoApp.Tests
             thread.SetApartmentState(ApartmentState.STA);
             thread.IsBackground = true;
             thread.Start();
-            shown.WaitOne();
+            Assert.True(shown.WaitOne(30000), "the form did not show");
         }
 
         /// <summary>A driver whose viewer is open on a free port, with Java Console as given.</summary>
