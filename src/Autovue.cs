@@ -464,6 +464,7 @@ namespace DotNetDemoApp
                 JVueAppLib.DisableNotifications();
                 MarkupEventsCheckBox.Checked = false;
                 FileEventsCheckBox.Checked = false;
+                eventTypesFlag = 0;
                 CreateOK = JVueAppLib.InitAutovue(this);
                 if (!CreateOK)
                 {
@@ -628,7 +629,7 @@ namespace DotNetDemoApp
             if (e.KeyChar == (char)13)
             {
                 id = WindowIDComboBox.Text;
-                if (WindowIDComboBox.FindString(id) == -1)
+                if (WindowIDComboBox.Items.IndexOf(id) == -1)
                 {
                     if (JVueAppLib != null && JVueAppLib.isAutovueActivated())
                     {

@@ -310,9 +310,7 @@ class CJVueAppLib
 			try {
 				HttpWebRequest request = (HttpWebRequest) WebRequest.Create("http://localhost:"+JSONRPCPort);
 
-				// Encoded as ASCII, so any non-ASCII character in a path or option becomes '?'
-				// before it reaches the viewer.
-				byte[] requestBuffer = System.Text.Encoding.ASCII.GetBytes(szRequest);
+				byte[] requestBuffer = System.Text.Encoding.UTF8.GetBytes(szRequest);
 
 				request.ContentType = "application/json; encoding='utf-8'";
 				request.ContentLength = requestBuffer.Length;
@@ -659,7 +657,7 @@ class CJVueAppLib
 			// window.
 			if (VueEvent.frameID != null || VueEvent.szEvent != "ONACTIVEVIEW") 
 			{
-				currentWindowID = VueEvent.frameID;
+				currentWindowID = VueEvent.frameID ?? "null";
 				// Runs on the notification thread; parent.updateWindowID must marshal to the UI
 				// thread if it touches controls.
 				parent.updateWindowID(currentWindowID);

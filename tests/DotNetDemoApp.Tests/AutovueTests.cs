@@ -64,9 +64,9 @@ namespace DotNetDemoApp.Tests
             form.Click("closeDocumentButton");
             form.WaitForNote("onFileEvent(" + form.WindowID + "): ONDOCUMENTCLOSED,");
             Assert.DoesNotContain(form.Notes(), n => n.Contains("ONFILELOADED"));
-            form.Type("setFileEdit", "/samples/set file.dwg");
+            form.Type("setFileEdit", "/samples/set filé.dwg");
             form.Click("setFileButton");
-            form.WaitForNote("onFileEvent(" + form.WindowID + "): ONFILELOADED,upload:///samples/set file.dwg");
+            form.WaitForNote("onFileEvent(" + form.WindowID + "): ONFILELOADED,upload:///samples/set filé.dwg");
         }
 
         [Fact]
@@ -169,6 +169,10 @@ namespace DotNetDemoApp.Tests
             form.Raise("WindowIDComboBox", "OnKeyPress", new KeyPressEventArgs('\r'));
             Assert.Contains("openWindow on job12", form.Notes());
             Assert.Contains("job12", form.WindowIDs());
+            // An ID that only starts a listed one is new all the same.
+            form.Type("WindowIDComboBox", "job1");
+            form.Raise("WindowIDComboBox", "OnKeyPress", new KeyPressEventArgs('\r'));
+            Assert.Contains("openWindow on job1", form.Notes());
             form.Ui(() => ((ComboBox)form.Find("WindowIDComboBox")).SelectedIndex = 0);
             Assert.Equal("currentWindowID: " + first, form.Notes().Last());
             form.Check("FileEventsCheckBox", true);
@@ -197,6 +201,23 @@ namespace DotNetDemoApp.Tests
                 ? "onFileEvent(" + form.WindowID + "): ONFILELOADED,upload:///samples/events.dwg"
                 : "onMarkupEvent(" + form.WindowID + "): ONMARKUPOPENED,CSI_DocName=events");
             Assert.DoesNotContain(form.Notes(), n => n.StartsWith(hidden));
+        }
+
+        [Fact]
+        public void ReopenedViewerSendsOnlyTheBoxesTickedSince()
+        {
+            FormDriver form = shared.Driver;
+            form.Check("FileEventsCheckBox", true);
+            form.Click("terminateButton");
+            form.Click("openAutovueButton");
+            form.Click("clearNotificationsButton");
+            form.Check("MarkupEventsCheckBox", true);
+            form.Type("setFileEdit", "/samples/reopened.dwg");
+            form.Type("openMarkupEdit", "CSI_DocName=reopened");
+            form.Click("setFileButton");
+            form.Click("openMarkupButton");
+            form.WaitForNote("onMarkupEvent(" + form.WindowID + "): ONMARKUPOPENED,CSI_DocName=reopened");
+            Assert.DoesNotContain(form.Notes(), n => n.StartsWith("onFileEvent"));
         }
 
         [Fact]
