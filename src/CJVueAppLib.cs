@@ -42,10 +42,11 @@ class CJVueAppLib
 			}
 
 			// The viewer may already have exited after closeAutoVue; Kill is only needed if it is
-			// still running.
+			// still running, and throws if the viewer exits between the check and the call.
 			if (JVueProcess.HasExited == false) 
 			{
-				JVueProcess.Kill();
+				try { JVueProcess.Kill(); }
+				catch (InvalidOperationException) { }
 			}
 			windowIDTarget.Items.Clear();
 			windowIDTarget.Text = "";
