@@ -26,6 +26,7 @@ namespace DotNetDemoApp.Tests
         public void FieldsComeBackAfterRestart_EmptyFieldKeepsDefault()
         {
             string[] edits = { "DDInstalDirEdit", "JSONRPCPortEdit", "VerboseEdit", "setFileEdit", "openMarkupEdit", "printFileEdit", "invokeActionEdit" };
+            shared.Close();
             using (FormDriver first = new FormDriver())
             {
                 foreach (string edit in edits)
@@ -43,6 +44,7 @@ namespace DotNetDemoApp.Tests
         [Fact]
         public void OpenAutovueWithJavaConsoleStartsViewerAndOpensWindow()
         {
+            shared.Close();
             using (FormDriver form = FormDriver.WithViewer(javaConsole: true))
             {
                 Assert.Contains(form.Notes(), n => n.EndsWith(": Connected"));
@@ -207,8 +209,10 @@ namespace DotNetDemoApp.Tests
         public void ReopenedViewerSendsOnlyTheBoxesTickedSince()
         {
             FormDriver form = shared.Driver;
+            var viewer = form.Viewer;
             form.Check("FileEventsCheckBox", true);
             form.Click("terminateButton");
+            Assert.True(viewer.WaitForExit(5000));
             form.Click("openAutovueButton");
             form.Click("clearNotificationsButton");
             form.Check("MarkupEventsCheckBox", true);

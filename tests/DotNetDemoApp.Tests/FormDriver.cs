@@ -159,18 +159,24 @@ namespace DotNetDemoApp.Tests
             {
                 if (driver == null || !driver.Alive)
                 {
-                    if (driver != null)
-                        driver.Dispose();
+                    Close();
                     driver = FormDriver.WithViewer();
                 }
                 return driver;
             }
         }
 
-        public void Dispose()
+        /// <summary>Closes the shared form, since Mono's X11 driver can crash with two form threads at once.</summary>
+        public void Close()
         {
             if (driver != null)
                 driver.Dispose();
+            driver = null;
+        }
+
+        public void Dispose()
+        {
+            Close();
             if (userCache == null)
                 File.Delete(FormDriver.CacheFile);
             else
