@@ -47,6 +47,7 @@ class CJVueAppLib
 			{
 				try { JVueProcess.Kill(); }
 				catch (InvalidOperationException) { }
+				catch (System.ComponentModel.Win32Exception) { }
 			}
 			windowIDTarget.Items.Clear();
 			windowIDTarget.Text = "";
