@@ -366,13 +366,6 @@ class CJVueAppLib
 		private List<CVueEvent> getVueEvents (string szMessage)
 		{
 			string callbackName = null;
-			string szEventType = null;
-			string szEvent = null;
-			string szParameter = null;
-			string szAction = null;
-			string szFrameID = null;
-			string szButtonID = null;
-			string szError = null;
 
 			List<CVueEvent> events = new List<CVueEvent>();
 				
@@ -747,9 +740,7 @@ class CJVueAppLib
 					// polling stops; other web errors fall through and polling continues.
 					if (webEx.Status == WebExceptionStatus.ReceiveFailure) {
 						bActive = false;
-						// This sets the handler's own field, not the outer class's
-						// bAutovueActivated, so the outer flag stays true after the connection
-						// drops.
+						// Clears the outer class's flag, so the form treats the viewer as gone.
 						parent.bAutovueActivated = false;
 					}
 				}
@@ -791,7 +782,6 @@ class CJVueAppLib
 			HttpWebRequest request;
 			private string szRequest;
 			private string jsonRPCPort;
-			private bool bAutovueActivated;
 		} // End of CNotificationHandler class
 
 }
