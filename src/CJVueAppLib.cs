@@ -85,8 +85,8 @@ class CJVueAppLib
 			int keysNum = keyList.Count;
 			for ( int pos = 0; pos < keysNum; pos++ ) {
 
-				string key1 = keyList[pos];
-				properties[key1] = JVueProperties[keyList[pos]];
+				string key = keyList[pos];
+				properties[key] = JVueProperties[key];
 
 			}
 
@@ -96,14 +96,14 @@ class CJVueAppLib
 		{
 			try 
 			{
-					Int32 JVueProcessID = Convert.ToInt32(JSONRPCPort);
+					Int32 port = Convert.ToInt32(JSONRPCPort);
 					// Accepts 1 to 65534; 0, negatives, 65535 and non-numeric text all return -1
 					// after showing a message.
-					if (JVueProcessID <= 0 || 65535 <= JVueProcessID) {
+					if (port <= 0 || 65535 <= port) {
 						MessageBox.Show("Invalid JSONRPCPort: "+JSONRPCPort);
 						return -1;
 					}
-					return JVueProcessID;
+					return port;
 			}	
 			catch(Exception)
 			{ 
@@ -340,10 +340,10 @@ class CJVueAppLib
 			if (action.Length == 0) {
 				return;
 			}
-			string[] params_0 = new string[1] { "\"" + action + "\""};
-			params_0[0] += ","+currentWindowIDString();
+			string[] parameters = new string[1] { "\"" + action + "\""};
+			parameters[0] += ","+currentWindowIDString();
 			if (action != "VueActionFileExit") updateNotifications("invokeAction: "+ action +" on window "+(currentWindowID == "null"? "Main Window":currentWindowID));
-			ProcessHTTPRequest ("invokeAction", params_0);
+			ProcessHTTPRequest ("invokeAction", parameters);
 		}
 		
 		// Parses JSON message containing event updates from getNextEvents //
@@ -376,17 +376,15 @@ class CJVueAppLib
 
 				if (response.ContainsKey("result")) 
 				{
-					object result0 = response["result"];
-
 					// A result that is not a JSON array throws InvalidCastException here; nothing
 					// in this method catches it.
-					object[] events0 = (object[])result0;
-					if (events0 != null && events0.Length > 0) 
+					object[] results = (object[])response["result"];
+					if (results != null && results.Length > 0) 
 					{
-						int len = events0.Length;
+						int len = results.Length;
 						for ( int evt = 0; evt < len; evt++ ) 
 						{
-							response = (Dictionary<string, object>) events0[evt];
+							response = (Dictionary<string, object>) results[evt];
 
 							callbackName = (string) response["callback"];
 
@@ -459,17 +457,17 @@ class CJVueAppLib
 		// RegisterEventListener // 
 		public void RegisterEventListener(string eventListener)
 		{
-			string[] params_0 = new string[1];
+			string[] parameters = new string[1];
 			if (eventListener != null)
 			{
 				// The flag is sent as a quoted string, not a JSON number.
-				params_0[0] = "\"" + eventListener + "\",\"" + eventTypesFlag.ToString() + "\"";
+				parameters[0] = "\"" + eventListener + "\",\"" + eventTypesFlag.ToString() + "\"";
 			}
 			else
 			{
-				params_0[0] = "null,null";
+				parameters[0] = "null,null";
 			}
-			ProcessHTTPRequest ("setEventListener", params_0);
+			ProcessHTTPRequest ("setEventListener", parameters);
 		} 
 
 		/// <summary>
@@ -504,21 +502,21 @@ class CJVueAppLib
 		// Set File //
 		public void setFile(string FileName)
 		{
-			string[] params_0 = new string[1] {"\""};
+			string[] parameters = new string[1] {"\""};
 			if (FileName.Length > 0) {
-				params_0[0] += padDirectorySeparators(FileName);
+				parameters[0] += padDirectorySeparators(FileName);
 			}
 			
-			params_0[0] += "\"," + currentWindowIDString();
-			ProcessHTTPRequest ("setFile", params_0);
+			parameters[0] += "\"," + currentWindowIDString();
+			ProcessHTTPRequest ("setFile", parameters);
 		}
 
 		public void openMarkup(string Markup)
 		{
 			if (Markup.Length > 0) {
-				string[] params_0 = new string[1] {"\"" + padDirectorySeparators(Markup) + "\""};
-				params_0[0] += ","+currentWindowIDString();
-				ProcessHTTPRequest ("openMarkup", params_0);
+				string[] parameters = new string[1] {"\"" + padDirectorySeparators(Markup) + "\""};
+				parameters[0] += ","+currentWindowIDString();
+				ProcessHTTPRequest ("openMarkup", parameters);
 			}
 		}
 		
@@ -545,14 +543,14 @@ class CJVueAppLib
 		{
 			printOptions = newPrintOptions;
 			Int32 index = printOptions.IndexOf("DefaultPrintSettings");
-			String properties;
+			String szDefaultPrintSettings;
 			// Options are expected as "JSON DefaultPrintSettings=VALUE"; the separator character
 			// before the key is cut off along with the key.
 			if (index != -1) { 
-				properties = printOptions.Substring(index);
+				szDefaultPrintSettings = printOptions.Substring(index);
 
 				printOptions = printOptions.Substring(0,index-1);
-				bDefaultPrintSettings = properties.Substring(properties.IndexOf("=")+1);
+				bDefaultPrintSettings = szDefaultPrintSettings.Substring(szDefaultPrintSettings.IndexOf("=")+1);
 			}
 			else {
 
@@ -569,23 +567,23 @@ class CJVueAppLib
 				ProcessPrintOptions +=",\"false\"";
 			}
 
-			string[] params_0 = new string[1] { ProcessPrintOptions };
+			string[] parameters = new string[1] { ProcessPrintOptions };
 
-			params_0[0] += ","+currentWindowIDString();
+			parameters[0] += ","+currentWindowIDString();
 
-			updateNotifications("PrintOptions = "+params_0[0]);
-			ProcessHTTPRequest ("printFile", params_0);
+			updateNotifications("PrintOptions = "+parameters[0]);
+			ProcessHTTPRequest ("printFile", parameters);
 		}
 
 		// Close Document //
 		public void closeDocument()
 		{
-			string[] params_0 = new string[1] { null };
+			string[] parameters = new string[1] { null };
 			// Adding to a null string gives just the window ID, so the only parameter is the
 			// target window.
-			params_0[0] += currentWindowIDString();
+			parameters[0] += currentWindowIDString();
 
-			ProcessHTTPRequest ("closeDocument", params_0);
+			ProcessHTTPRequest ("closeDocument", parameters);
 		}
 
 		// setWindowIDTarget //
@@ -721,13 +719,13 @@ class CJVueAppLib
 			{
 				try
 				{
-					HttpWebResponse resp0 = (HttpWebResponse) request.EndGetResponse(result);
-					Stream respStream = resp0.GetResponseStream();
+					HttpWebResponse resp = (HttpWebResponse) request.EndGetResponse(result);
+					Stream respStream = resp.GetResponseStream();
 					StreamReader sr = new StreamReader(respStream,System.Text.Encoding.UTF8);
 					string szResponse = sr.ReadToEnd();
 					sr.Close();
 
-					resp0.Close();
+					resp.Close();
 
 					List<CVueEvent> events = parent.getVueEvents(szResponse);
 					for (int evt = 0; evt < events.Count; evt++ ) {
