@@ -566,7 +566,7 @@ namespace DotNetDemoApp
             {
                 if (this.InvokeRequired)
                 {
-                    this.Invoke(updateNotificationsMethod, new object[] { (object)szMessage });
+                    this.Invoke(updateNotificationsMethod, new object[] { szMessage });
                 }
                 else
                 {
@@ -587,7 +587,7 @@ namespace DotNetDemoApp
         {
             if (this.InvokeRequired)
             {
-                this.Invoke(updateWindowIDMethod, new object[] { (object)windowID});
+                this.Invoke(updateWindowIDMethod, new object[] { windowID });
             }
             else
             {
@@ -619,14 +619,14 @@ namespace DotNetDemoApp
         }
 
         /// <summary>
-        /// Enter (char 13) with an ID not yet in the list switches the library to it, opens a
+        /// Enter with an ID not yet in the list switches the library to it, opens a
         /// window for it and records it; known IDs are chosen through the selection handler
         /// instead.
         /// </summary>
         private void WindowIDComboBoxOnKeyPress(object sender, KeyPressEventArgs e)
         {
             String id;
-            if (e.KeyChar == (char)13)
+            if (e.KeyChar == (char)Keys.Enter)
             {
                 id = WindowIDComboBox.Text;
                 if (WindowIDComboBox.Items.IndexOf(id) == -1)

@@ -99,7 +99,7 @@ class CJVueAppLib
 					Int32 port = Convert.ToInt32(JSONRPCPort);
 					// Accepts 1 to 65534; 0, negatives, 65535 and non-numeric text all return -1
 					// after showing a message.
-					if (port <= 0 || 65535 <= port) {
+					if (port <= 0 || IPEndPoint.MaxPort <= port) {
 						MessageBox.Show("Invalid JSONRPCPort: "+JSONRPCPort);
 						return -1;
 					}
@@ -283,7 +283,7 @@ class CJVueAppLib
 				}
 				catch (WebException) { Thread.Sleep(1000); }
 				catch (Exception ex) {
-					MessageBox.Show("ProcessHTTPRequest Exception: "+ex.Message.ToString()+"\n"+szRequest);
+					MessageBox.Show("ProcessHTTPRequest Exception: "+ex.Message+"\n"+szRequest);
 					break;
 				}
 			}
@@ -493,10 +493,10 @@ class CJVueAppLib
 		{
 			// The text "null" stands for the main window and is sent as a JSON null, not as a
 			// string.
-			if (currentWindowID.ToString() == "null") {
+			if (currentWindowID == "null") {
 				return "null";
 			}
-			return "\"" +currentWindowID.ToString() + "\"";
+			return "\"" +currentWindowID + "\"";
 		}
 
 		// Set File //
