@@ -7,9 +7,9 @@ using Xunit;
 namespace DotNetDemoApp.Tests
 {
     /// <summary>
-    /// The jobs of ../shared/jobs.md through the real Autovue form and the viewer stand-in that
-    /// openAutovue starts from stubs/. Jobs 1 and 15 are left out: 1 is the start itself and 15
-    /// opens a modal MessageBox.
+    /// What a user does with the real Autovue form, against the viewer stand-in that openAutovue
+    /// starts from stubs/. The start itself and the buttons before the viewer is open are left
+    /// out: the latter open a modal MessageBox.
     /// </summary>
     [Collection("Autovue")]
     public class AutovueTests
@@ -76,9 +76,9 @@ namespace DotNetDemoApp.Tests
         {
             FormDriver form = shared.Driver;
             form.Check("MarkupEventsCheckBox", true);
-            form.Type("openMarkupEdit", "CSI_DocName=job5");
+            form.Type("openMarkupEdit", "CSI_DocName=review");
             form.Click("openMarkupButton");
-            form.WaitForNote("onMarkupEvent(" + form.WindowID + "): ONMARKUPOPENED,CSI_DocName=job5");
+            form.WaitForNote("onMarkupEvent(" + form.WindowID + "): ONMARKUPOPENED,CSI_DocName=review");
         }
 
         [Theory]
@@ -123,16 +123,16 @@ namespace DotNetDemoApp.Tests
         {
             FormDriver form = shared.Driver;
             var viewer = form.Viewer;
-            foreach (string window in new[] { "job9a", "job9b" })
+            foreach (string window in new[] { "left", "right" })
             {
                 form.Type("WindowIDComboBox", window);
                 form.Raise("WindowIDComboBox", "OnKeyPress", new KeyPressEventArgs('\r'));
             }
             string[] windows = form.WindowIDs();
             form.Click("closeAutovueButton");
-            Assert.Contains("closeWindow on job9b", form.Notes());
+            Assert.Contains("closeWindow on right", form.Notes());
             Assert.Equal(windows.Take(windows.Length - 1), form.WindowIDs());
-            Assert.Equal("job9a", form.WindowID);
+            Assert.Equal("left", form.WindowID);
             foreach (string window in form.WindowIDs())
                 form.Click("closeAutovueButton");
             Assert.True(viewer.WaitForExit(5000));
@@ -167,14 +167,14 @@ namespace DotNetDemoApp.Tests
         {
             FormDriver form = shared.Driver;
             string first = form.WindowIDs()[0];
-            form.Type("WindowIDComboBox", "job12");
+            form.Type("WindowIDComboBox", "sheet12");
             form.Raise("WindowIDComboBox", "OnKeyPress", new KeyPressEventArgs('\r'));
-            Assert.Contains("openWindow on job12", form.Notes());
-            Assert.Contains("job12", form.WindowIDs());
+            Assert.Contains("openWindow on sheet12", form.Notes());
+            Assert.Contains("sheet12", form.WindowIDs());
             // An ID that only starts a listed one is new all the same.
-            form.Type("WindowIDComboBox", "job1");
+            form.Type("WindowIDComboBox", "sheet1");
             form.Raise("WindowIDComboBox", "OnKeyPress", new KeyPressEventArgs('\r'));
-            Assert.Contains("openWindow on job1", form.Notes());
+            Assert.Contains("openWindow on sheet1", form.Notes());
             form.Ui(() => ((ComboBox)form.Find("WindowIDComboBox")).SelectedIndex = 0);
             Assert.Equal("currentWindowID: " + first, form.Notes().Last());
             form.Check("FileEventsCheckBox", true);
